@@ -84,7 +84,7 @@ namespace ComputerGuard.Common
 
         public static void Install(T instance)
         {
-
+            new ThreadContext<T>(instance);
         }
     }
 }

@@ -6,7 +6,7 @@ using System.Collections.Concurrent;
 
 namespace ComputerGuard.Common.Variables
 {
-    public class VariablesScope : IDisposable
+    public class VariablesScope : IDisposable, IVariableProvider
     {
         private static VariablesScope root;
         private static LocalDataStoreSlot slot = Thread.AllocateDataSlot();
@@ -56,7 +56,7 @@ namespace ComputerGuard.Common.Variables
 
         public static VariablesScope New(string name, IVariableProvider source)
         {
-            var prev = (VariablesScope)Thread.GetData(slot);
+            var prev = Current;
             var ctx = new VariablesScope(name, source, prev);
             Thread.SetData(slot, ctx);
             return ctx;

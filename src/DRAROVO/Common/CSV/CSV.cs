@@ -112,7 +112,7 @@ namespace DRAROVO.Common.CSV
 
             if (this.formatters.ContainsKey(column))
             {
-                var value = String.Format("{0: " + this.formatters[column] + "}", field);
+                var value = String.Format("{0:" + this.formatters[column] + "}", field);
                 return value;
             }
             else if (!string.IsNullOrEmpty(dateFormat) && field is DateTime)

@@ -302,9 +302,8 @@ namespace DRAROVO.Common.CSV {
         public override bool HasRows {
             get {
                 EnsureOpened();
-                // True only once a line has been read; it cannot tell in advance whether the file
-                // has data rows.
-                return fields != null;
+                // True once a line has been read, or while the next line is there to read.
+                return fields != null || reader.Peek() >= 0;
             }
         }
 

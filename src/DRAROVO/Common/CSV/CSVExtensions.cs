@@ -14,13 +14,12 @@ namespace DRAROVO.Common.CSV {
             if (objToExport is DataTable) {
                 adpt = csv.FromDataTable((DataTable)objToExport);
             } else if (objToExport is System.Collections.IEnumerable) {
-                // The cast succeeds only for sequences of reference types; an IEnumerable of value
-                // types, such as List<int>, throws InvalidCastException.
-                adpt = csv.FromEnumerable<object>((System.Collections.Generic.IEnumerable<object>)objToExport);
+                // T is the element type of the sequence's IEnumerable<T>, as in a typed call.
+                Type itemType = objToExport.GetType().GetInterface("IEnumerable`1").GetGenericArguments()[0];
+                adpt = (ICSVAdaptor)typeof(CSV).GetMethod("FromEnumerable").MakeGenericMethod(itemType).Invoke(csv, new[] { objToExport });
             } else {
-                // With T as object, no public properties are found, so the exported object has no
-                // columns.
-                adpt = csv.FromObject<object>(objToExport);
+                // T is the runtime type of the object, as in a typed call.
+                adpt = (ICSVAdaptor)typeof(CSV).GetMethod("FromObject").MakeGenericMethod(objToExport.GetType()).Invoke(csv, new[] { objToExport });
             }
 
             csv.Write(adpt, filePath, null, null);
