@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading;
+using System.Threading.Tasks;
 using ComputerGuard.Common;
 using ComputerGuard.Common.Logging;
 using ComputerGuard.Common.Variables;
@@ -71,6 +73,28 @@ namespace Common.Tests
                 Value = name == "Host" ? "h" : coll.GetString("Host") + "/" + coll.GetStringOrDefault(name, "guarded")
             }, null));
             Assert.Equal("h/guarded", coll.GetString("Url"));
+        }
+
+        [Fact]
+        public void CollectionLetsAnotherThreadLookUpANameThatIsBeingEvaluated()
+        {
+            var entered = new ManualResetEventSlim();
+            var release = new ManualResetEventSlim();
+            var coll = new VariableProviderCollection();
+            coll.Add(new VariableProviderOnDelegate(name =>
+            {
+                if (!entered.IsSet)
+                {
+                    entered.Set();
+                    release.Wait(5000);
+                }
+                return new VariablePair { Name = name, Value = "v" };
+            }, null));
+            var first = Task.Run(() => coll.GetString("Host"));
+            entered.Wait();
+            Assert.Equal("v", coll.GetString("Host"));
+            release.Set();
+            Assert.Equal("v", first.Result);
         }
     }
 

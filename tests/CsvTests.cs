@@ -53,9 +53,9 @@ namespace Common.Tests
             csv.Write(csv.FromObject(people[0]), path);
             Assert.Equal(new[] { "Name,Born,Score", "ann,2000-01-02,1.5" }, File.ReadAllLines(path));
 
-            csv.Write(csv.FromDataTable(Table(new object[] { 1, "a;b" }, new object[] { 2, "c,d" }, new object[] { 3, null })), path, ';', Encoding.Unicode);
+            csv.Write(csv.FromDataTable(Table(new object[] { 1, "a;b" }, new object[] { 2, "c,d" }, new object[] { 3, null }, new object[] { 4, "say \"hi\"\nnow" })), path, ';', Encoding.Unicode);
             Assert.Equal(new byte[] { 0xFF, 0xFE }, File.ReadAllBytes(path).Take(2));
-            Assert.Equal(new[] { "Id;Name", "1;\"a;b\"", "2;c,d", "3;" }, File.ReadAllLines(path, Encoding.Unicode));
+            Assert.Equal(new[] { "Id;Name", "1;\"a;b\"", "2;c,d", "3;", "4;\"say \"\"hi\"\"", "now\"" }, File.ReadAllLines(path, Encoding.Unicode));
         }
 
         [Fact]
@@ -85,6 +85,8 @@ namespace Common.Tests
             Assert.Equal(new[] { "Name,Born,Score", "ann,2000-01-02,1.5", "bob,1999-12-31,2" }, File.ReadAllLines(path));
             csv.Write(bob, path);
             Assert.Equal(new[] { "Name,Born,Score", "bob,1999-12-31,2" }, File.ReadAllLines(path));
+            csv.Write(new List<int> { 1, 2 }, path);
+            Assert.Equal(new[] { "", "", "" }, File.ReadAllLines(path));
         }
 
         [Fact]
@@ -121,6 +123,10 @@ namespace Common.Tests
                 Assert.Equal("bob", reader["Name"]);
                 Assert.False(reader.Read());
                 Assert.Throws<KeyNotFoundException>(() => reader.GetOrdinal("name"));
+            }
+            using (var reader = new CSVDataReader(path))
+            {
+                Assert.Equal(new[] { "ann", "bob" }, reader.Cast<IDataRecord>().Select(r => (string)r["Name"]));
             }
         }
 

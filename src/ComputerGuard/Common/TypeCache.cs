@@ -26,7 +26,7 @@ namespace ComputerGuard.Common
                     continue;
                 }
 
-                types.Add(t.Name, t);
+                types[t.Name] = t;
             }
         }
 

@@ -1,18 +1,19 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Collections.Concurrent;
+using System.Threading;
 
 namespace ComputerGuard.Common.Variables
 {
     public class VariableProviderCollection : IVariableProvider
     {
         private List<IVariableProvider> providers;
-        private ConcurrentStack<string> runningQueries;
+        private ThreadLocal<ConcurrentStack<string>> runningQueries;
 
         public VariableProviderCollection()
         {
             providers = new List<IVariableProvider>();
-            runningQueries = new ConcurrentStack<string>();
+            runningQueries = new ThreadLocal<ConcurrentStack<string>>(() => new ConcurrentStack<string>());
         }
 
         public void Add(IVariableProvider source)
@@ -28,13 +29,13 @@ namespace ComputerGuard.Common.Variables
         public VariablePair FindVariable(string name)
         {
             string top;
-            if ((runningQueries.TryPeek(out top) && top == name))
+            if ((runningQueries.Value.TryPeek(out top) && top == name))
             {
                 // pervent recursive evaluations
                 return null;
             }
 
-            runningQueries.Push(name);
+            runningQueries.Value.Push(name);
             try
             {
                 var vps = providers.ToArray();
@@ -50,7 +51,7 @@ namespace ComputerGuard.Common.Variables
             }
             finally
             {
-                runningQueries.TryPop(out top);
+                runningQueries.Value.TryPop(out top);
             }
         }
     }

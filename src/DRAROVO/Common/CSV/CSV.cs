@@ -84,12 +84,12 @@ namespace DRAROVO.Common.CSV
                             if (field != null)
                             {
                                 string value = ConvertFieldToString(columns[i], field);
-                                bool hasSepar = value.Contains(separator.Value);
+                                bool hasSepar = value.IndexOfAny(new[] { separator.Value, '"', '\r', '\n' }) >= 0;
                                 if (hasSepar)
                                 {
                                     writer.Write("\"");
                                 }
-                                writer.Write(value);
+                                writer.Write(value.Replace("\"", "\"\""));
                                 if (hasSepar)
                                 {
                                     writer.Write("\"");

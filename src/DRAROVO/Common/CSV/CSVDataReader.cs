@@ -201,7 +201,7 @@ namespace DRAROVO.Common.CSV {
 
         public override IEnumerator GetEnumerator() {
             EnsureOpened();
-            return fields.GetEnumerator();
+            return new DbEnumerator(this);
         }
 
         public override Type GetFieldType(int ordinal) {
