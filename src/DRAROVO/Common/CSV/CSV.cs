@@ -50,6 +50,7 @@ namespace DRAROVO.Common.CSV
             }
 
             var columns = adaptor.GetColumns();
+            char[] quoted = { separator.Value, '"', '\r', '\n' };
             using (FileStream fs = new FileStream(filePath, FileMode.Create, FileAccess.Write, FileShare.None))
             {
                 using (StreamWriter writer = new StreamWriter(fs, encoding))
@@ -84,7 +85,7 @@ namespace DRAROVO.Common.CSV
                             if (field != null)
                             {
                                 string value = ConvertFieldToString(columns[i], field);
-                                bool hasSepar = value.IndexOfAny(new[] { separator.Value, '"', '\r', '\n' }) >= 0;
+                                bool hasSepar = value.IndexOfAny(quoted) >= 0;
                                 if (hasSepar)
                                 {
                                     writer.Write("\"");
