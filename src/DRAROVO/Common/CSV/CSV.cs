@@ -80,13 +80,13 @@ namespace DRAROVO.Common.CSV
                             if (field != null)
                             {
                                 string value = ConvertFieldToString(columns[i], field);
-                                bool hasSepar = value.IndexOfAny(quoted) >= 0;
-                                if (hasSepar)
+                                bool needsQuotes = value.IndexOfAny(quoted) >= 0;
+                                if (needsQuotes)
                                 {
                                     writer.Write("\"");
                                 }
                                 writer.Write(value.Replace("\"", "\"\""));
-                                if (hasSepar)
+                                if (needsQuotes)
                                 {
                                     writer.Write("\"");
                                 }
