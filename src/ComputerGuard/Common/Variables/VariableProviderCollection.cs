@@ -29,7 +29,7 @@ namespace ComputerGuard.Common.Variables
         public VariablePair FindVariable(string name)
         {
             string top;
-            if ((runningQueries.Value.TryPeek(out top) && top == name))
+            if (runningQueries.Value.TryPeek(out top) && top == name)
             {
                 // pervent recursive evaluations
                 return null;

@@ -38,7 +38,7 @@ namespace ComputerGuard.Common.Variables
             }
 
             var t = typeof(T);
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Nullable<>).GetGenericTypeDefinition())
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Nullable<>))
             {
                 if (var.Value == null)
                 {
